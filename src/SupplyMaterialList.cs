@@ -94,9 +94,9 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     Dictionary<string, string> item = new Dictionary<string, string>();
                     item["materialName"] = Convert.ToString(dynobj[0][this.materialField] ?? string.Empty).Trim();
                     item["materialModel"] = Convert.ToString(dynobj[0][this.modelField] ?? string.Empty).Trim();
+                    item["materialId"] = Convert.ToString(dynobj[0][this.modelIdField] ?? string.Empty).Trim();
                     // The material list has no unit, quantity or arrival date. Empty strings keep
                     // every posted item's shape the same as in the requisition plug-ins.
-                    item["materialId"] = string.Empty;
                     item["materialUnit"] = string.Empty;
                     item["materialQty"] = string.Empty;
                     item["materialArrivalDate"] = string.Empty;

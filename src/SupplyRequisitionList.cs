@@ -43,8 +43,9 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
             materialIdField = "FMaterialId";
             materialField = "FMaterialName";
             // The lower-case "f" is kept as written. Lookup into the query result uses this same
-            // string, so changing its case on one side only could break the read.
-            unitField = "fUnitId";
+            // string, so changing its case on one side only could break the read. FName reads the
+            // unit's name, as the bill plug-in posts it, instead of its internal id.
+            unitField = "fUnitId.FName";
             qtyField = "FReqQty";
             arrivalDateField = "FArrivalDate";
             modelField = "FMaterialModel";

@@ -68,6 +68,9 @@ namespace PurSupply.Tests
             DynamicFormView browser = AssertBrowserOpened(list, "MaterialList");
             Assert.Matches("^[0-9]+$", Convert.ToString(browser.OpenParameter.GetCustomParameter("mainId")));
             Assert.Matches("^[0-9]+$", Convert.ToString(browser.OpenParameter.GetCustomParameter("searchId")));
+
+            list.SelectListRows(("2", null));
+            Assert.Equal("M002", (string)PostedMaterial(list, "tbGetSupply")["materialId"]);
         }
 
         [Fact]
@@ -77,6 +80,9 @@ namespace PurSupply.Tests
             list.SelectListRows(("1", "11"), ("1", "12"));
             list.ClickBarItem("tbGetSupply");
             Assert.Matches("^[0-9]+$", Convert.ToString(AssertBrowserOpened(list, "RequisitionList").OpenParameter.GetCustomParameter("searchId")));
+
+            list.SelectListRows(("1", "12"));
+            Assert.Equal("PCS", (string)PostedMaterial(list, "tbGetSupply")["materialUnit"]);
         }
 
         [Fact]

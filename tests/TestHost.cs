@@ -9,6 +9,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using Xunit;
 
 // The tests share one market on the address of the shipped settings, and some stop it for a while.
@@ -60,6 +62,38 @@ namespace PurSupply.Tests
             {
                 market = Market.Start(Address);
             }
+        }
+
+        /// <summary>
+        /// Clicks the bar item with the participle API pointed at a listener that takes the request and
+        /// fails it, and returns the first material that the plug-in posted.
+        /// </summary>
+        public static JsonNode PostedMaterial(FormHost host, string barItem)
+        {
+            ConfigHelper config = ConfigHelper.GetConfigHelper();
+            string participle = config.ParticipleAPIUrl;
+            HttpListener capture = new HttpListener();
+            capture.Prefixes.Add(Address + "capture/");
+            capture.Start();
+            config.ParticipleAPIUrl = Address + "capture/?token={0}";
+            Task<string> body = Task.Run(() =>
+            {
+                HttpListenerContext request = capture.GetContext();
+                string text = new StreamReader(request.Request.InputStream).ReadToEnd();
+                request.Response.StatusCode = 503;
+                request.Response.Close();
+                return text;
+            });
+            try
+            {
+                host.ClickBarItem(barItem);
+            }
+            finally
+            {
+                config.ParticipleAPIUrl = participle;
+                capture.Close();
+            }
+            return JsonNode.Parse(body.Result)["data"][0];
         }
 
         public static string Text(FormHost host, string key)

@@ -81,6 +81,7 @@ namespace Kingdee.BOS.ServiceHelper
         /// <summary>
         /// Runs SELECT items FROM FormId WHERE filter on the context's database, binding the
         /// parameters by name. Each row is keyed by the select items exactly as they were written.
+        /// An item such as FUnitId.FName reads FName of the row that FUnitId refers to.
         /// </summary>
         public static DynamicObjectCollection GetDynamicObjectCollection(Context ctx, QueryBuilderParemeter para, IDictionary<string, object> parameters)
         {
@@ -89,7 +90,7 @@ namespace Kingdee.BOS.ServiceHelper
             {
                 connection.Open();
                 SqliteCommand command = connection.CreateCommand();
-                command.CommandText = "SELECT " + string.Join(", ", para.SelectItems.Select(item => item.Key)) + " FROM " + para.FormId + " WHERE " + para.FilterClauseWihtKey;
+                command.CommandText = "SELECT " + string.Join(", ", para.SelectItems.Select(item => Column(connection, para.FormId, item.Key))) + " FROM " + para.FormId + " WHERE " + para.FilterClauseWihtKey;
                 foreach (KeyValuePair<string, object> parameter in parameters ?? new Dictionary<string, object>())
                 {
                     command.Parameters.AddWithValue(parameter.Key, parameter.Value);
@@ -108,6 +109,24 @@ namespace Kingdee.BOS.ServiceHelper
                 }
             }
             return rows;
+        }
+
+        /// <summary>
+        /// The select item as SQL: a reference field.name reads name from the table whose primary key is field.
+        /// </summary>
+        private static string Column(SqliteConnection connection, string formId, string item)
+        {
+            int dot = item.IndexOf('.');
+            if (dot < 0)
+            {
+                return item;
+            }
+            string field = item.Substring(0, dot);
+            SqliteCommand find = connection.CreateCommand();
+            find.CommandText = "SELECT m.name FROM sqlite_master m, pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk = 1 AND p.name = $field COLLATE NOCASE";
+            find.Parameters.AddWithValue("$field", field);
+            string table = (string)find.ExecuteScalar();
+            return "(SELECT " + table + "." + item.Substring(dot + 1) + " FROM " + table + " WHERE " + table + "." + field + " = " + formId + "." + field + ")";
         }
     }
 }
