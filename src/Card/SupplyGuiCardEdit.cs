@@ -112,28 +112,22 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn.Card
             {
                 this.orgName = name;
 
-                Context ctx = base.Context;
-                Action action;
-                Action<AsynResult> callBack;
-
                 // The fetch runs on a worker thread; this tick does not wait for it, so the
                 // SetCardData call below shows what an earlier fetch left behind.
-                MainWorker.QuequeTask(ctx, action = delegate ()
+                MainWorker.QuequeTask(this.Context, delegate ()
                 {
                     this.GetHttpData();
                 },
-               callBack = delegate (AsynResult result)
+               delegate (AsynResult result)
                {
                    // Failures are only logged; jsonHttpData keeps its previous counts.
-                   bool flag = result.Exception != null;
-                   if (flag)
+                   if (result.Exception != null)
                    {
                        Logger.Error("SCM", "Kingdee.K3.SCM.PurSupply.Business.PlugIn.SupplyGuiCardEdit,OnTimerElapsed", result.Exception);
                    }
                    else
                    {
-                       bool flag2 = !result.Success;
-                       if (flag2)
+                       if (!result.Success)
                        {
                            Logger.Info("SCM", result.Message);
                        }
@@ -230,9 +224,8 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn.Card
         /// </summary>
         private void Refresh()
         {
-            // Called for its side effect of refreshing the title; the returned names are not used.
-            string name = this.GetParentOrgName();
-            string orgName = this.GetParentOrgName();
+            // Called for its side effect of refreshing the title.
+            this.GetParentOrgName();
 
             // Fetched on the UI thread, unlike the timer path, so the click waits for the
             // response.

@@ -77,28 +77,22 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn.Card
             {
                 this.orgName = name;
 
-                Context ctx = base.Context;
-                Action action;
-                Action<AsynResult> callBack;
-
                 // The fetch runs on a worker thread; the SetCardData below does not wait for it
                 // and shows the previous counts.
-                MainWorker.QuequeTask(ctx, action = delegate ()
+                MainWorker.QuequeTask(this.Context, delegate ()
                 {
                     this.GetHttpData();
                 },
-                  callBack = delegate (AsynResult result)
+                  delegate (AsynResult result)
                   {
                       // Errors are only logged, so the card keeps its last counts.
-                      bool flag = result.Exception != null;
-                      if (flag)
+                      if (result.Exception != null)
                       {
                           Logger.Error("SCM", "Kingdee.K3.SCM.PurSupply.Business.PlugIn.SupplyH5CardEdit,OnTimerElapsed", result.Exception);
                       }
                       else
                       {
-                          bool flag2 = !result.Success;
-                          if (flag2)
+                          if (!result.Success)
                           {
                               Logger.Info("SCM", result.Message);
                           }
@@ -200,9 +194,8 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn.Card
         /// </summary>
         private void Refresh()
         {
-            // Called only to refresh the title control; the local name hides the field and is
-            // never used.
-            string orgName = this.GetParentOrgName();
+            // Called only to refresh the title control.
+            this.GetParentOrgName();
             JSONObject jsonData = Common.GetSupplyCardData(Context);
             if (jsonData != null)
             {
