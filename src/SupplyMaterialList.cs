@@ -120,7 +120,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     JSONObject retresulst = JSONObject.Parse(results);
                     // A missing "flag" counts as false, so an unrecognised reply goes to the error
                     // branch instead of opening the browser.
-                    var isTrue = Convert.ToBoolean((HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false));
+                    var isTrue = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false);
 
                     if (isTrue)
                     {
@@ -160,7 +160,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 catch (Exception ex)
                 {
 
-                    this.View.ShowMessage(ResManager.LoadKDString("网络请求异常：", "00444737030009056", SubSystemType.SCM) + ex.Message.ToString());
+                    this.View.ShowMessage(ResManager.LoadKDString("网络请求异常：", "00444737030009056", SubSystemType.SCM) + ex.Message);
                     return;
                 }
             }

@@ -39,9 +39,6 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
         {
             List<Dictionary<string, string>> submitList = new List<Dictionary<string, string>>();
 
-            
-            var data = this.Model.DataChanged;
-
             string entryId = "FEntity";
             // FDocumentStatus "Z" is checked first, so no rows are read from a bill in that state.
             // ToString throws if the value is null.
@@ -79,9 +76,8 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 string unitName = string.Empty;
                 if (unit != null)
                 {
-                    // The unit's Name is cast to object so ToString is called on the stored value.
                     // A null Name would throw here.
-                    unitName = ((object)unit["Name"]).ToString();
+                    unitName = unit["Name"].ToString();
                 }
 
                 Dictionary<string, string> item = new Dictionary<string, string>();
@@ -110,7 +106,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), pream, 15000);
                     JSONObject retresulst = JSONObject.Parse(results);
 
-                    var isTrue = Convert.ToBoolean((HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false));
+                    var isTrue = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false);
 
                     if (isTrue)
                     {
@@ -141,7 +137,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 catch (Exception ex)
                 {
 
-                    this.View.ShowMessage(ResManager.LoadKDString("网络请求异常：", "00444737030009056", SubSystemType.SCM) + ex.Message.ToString());
+                    this.View.ShowMessage(ResManager.LoadKDString("网络请求异常：", "00444737030009056", SubSystemType.SCM) + ex.Message);
                     return;
                 }
             }

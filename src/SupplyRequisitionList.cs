@@ -102,7 +102,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 {
                     
                     // ToString throws if the status column comes back null.
-                    string billstatus = ((object)dynobj[0][documentStatus]).ToString();
+                    string billstatus = dynobj[0][documentStatus].ToString();
                     if (billstatus.ToUpper() == "Z")
                     {
                         this.View.ShowMessage(ResManager.LoadKDString("推荐供应商不支持‘暂存’状态的单据!", "00444737030009051", SubSystemType.SCM));
@@ -134,7 +134,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     //请求获取token和mainId
                     string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), pream, 15000);
                     JSONObject retresulst = JSONObject.Parse(results);
-                    var isTrue = Convert.ToBoolean((HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false));
+                    var isTrue = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false);
 
                     if (isTrue)
                     {
@@ -167,7 +167,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 catch (Exception ex)
                 {
 
-                    this.View.ShowMessage(ResManager.LoadKDString("网络请求异常：", "00444737030009056", SubSystemType.SCM) + ex.Message.ToString());
+                    this.View.ShowMessage(ResManager.LoadKDString("网络请求异常：", "00444737030009056", SubSystemType.SCM) + ex.Message);
                     return;
                 }
             }

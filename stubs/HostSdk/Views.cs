@@ -54,7 +54,6 @@ namespace Kingdee.BOS.Core.DynamicForm
     public class DynamicFormModel
     {
         public DynamicFormOpenParameter OpenParameter { get; set; }
-        public bool DataChanged { get; set; }
     }
 
     /// <summary>
