@@ -29,7 +29,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
         string formId;
         string materialField;
         string modelField;
-        string modelIdField;
+        string materialNumberField;
 
         public override void OnLoad(EventArgs e)
         {
@@ -42,7 +42,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
 
             // These must name BD_MATERIAL fields. The same strings index the query result in
             // GetBillInfo, so renaming one here changes both the select list and the lookup.
-            modelIdField = "FNumber";
+            materialNumberField = "FNumber";
             modelField = "FSPECIFICATION";
             materialField = "FNAME";
 
@@ -94,7 +94,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     Dictionary<string, string> item = new Dictionary<string, string>();
                     item["materialName"] = Convert.ToString(dynobj[0][this.materialField] ?? string.Empty).Trim();
                     item["materialModel"] = Convert.ToString(dynobj[0][this.modelField] ?? string.Empty).Trim();
-                    item["materialId"] = Convert.ToString(dynobj[0][this.modelIdField] ?? string.Empty).Trim();
+                    item["materialId"] = Convert.ToString(dynobj[0][this.materialNumberField] ?? string.Empty).Trim();
                     // The material list has no unit, quantity or arrival date. Empty strings keep
                     // every posted item's shape the same as in the requisition plug-ins.
                     item["materialUnit"] = string.Empty;
@@ -110,34 +110,34 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 JSONObject jsonObject = new JSONObject();
                 jsonObject["data"] = submitList;
                 jsonObject["source"] = SupplyWebBrowseType.MaterialList.ToString();
-                string pream = jsonObject.ToJSONString();
+                string postData = jsonObject.ToJSONString();
 
 
                 try
                 {
                     //请求获取token和mainId
-                    string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), pream, 15000);
-                    JSONObject retresulst = JSONObject.Parse(results);
+                    string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), postData, 15000);
+                    JSONObject retResult = JSONObject.Parse(results);
                     // A missing "flag" counts as false, so an unrecognised reply goes to the error
                     // branch instead of opening the browser.
-                    var isTrue = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false);
+                    var isSuccess = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retResult, "flag") ?? false);
 
-                    if (isTrue)
+                    if (isSuccess)
                     {
 
                         // A successful flag without mainId still cannot open the browser, because
                         // the browser form needs mainId. It is reported with the server's message
                         // and code, with code defaulting to 0.
-                        if (HttpsHelper.GetWebApiResultValue(retresulst, "mainId") == null)
+                        if (HttpsHelper.GetWebApiResultValue(retResult, "mainId") == null)
                         {
-                            this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "code") ?? 0) + ")");
+                            this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "code") ?? 0) + ")");
                             return;
                         }
 
-                        var mainIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retresulst, "mainId"));
+                        var mainIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retResult, "mainId"));
                         // searchId is not checked. If it is absent, Convert.ToString passes an
                         // empty string.
-                        var searchIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retresulst, "searchId"));
+                        var searchIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retResult, "searchId"));
 
                         DynamicFormShowParameter showparameter = new DynamicFormShowParameter();
                         showparameter.OpenStyle.ShowType = Kingdee.BOS.Core.DynamicForm.ShowType.MainNewTabPage;
@@ -151,7 +151,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     }
                     else
                     {
-                        this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "code") ??0) + ")");
+                        this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "code") ??0) + ")");
                         return;
                     }
 
@@ -190,13 +190,13 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 return null;
             }
 
-            QueryBuilderParemeter pNew = new QueryBuilderParemeter()
+            QueryBuilderParemeter queryParameter = new QueryBuilderParemeter()
             {
                 FormId = "BD_MATERIAL",
                 FilterClauseWihtKey = " FMATERIALID=" + materialId + "",
-                SelectItems = SelectorItemInfo.CreateItems(modelIdField, this.materialField, this.modelField)
+                SelectItems = SelectorItemInfo.CreateItems(materialNumberField, this.materialField, this.modelField)
             };
-            DynamicObjectCollection objs = QueryServiceHelper.GetDynamicObjectCollection(base.Context, pNew, null);
+            DynamicObjectCollection objs = QueryServiceHelper.GetDynamicObjectCollection(base.Context, queryParameter, null);
             return objs;
         }
 

@@ -39,7 +39,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
         {
             List<Dictionary<string, string>> submitList = new List<Dictionary<string, string>>();
 
-            string entryId = "FEntity";
+            string entityKey = "FEntity";
             // FDocumentStatus "Z" is checked first, so no rows are read from a bill in that state.
             // ToString throws if the value is null.
             var value = this.Model.GetValue("FDocumentStatus").ToString();
@@ -48,7 +48,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 this.View.ShowMessage(ResManager.LoadKDString("推荐供应商不支持‘暂存’状态的单据!", "00444737030009051", SubSystemType.SCM));
                 return;
             }
-            EntryGrid materialEntryGrid = base.View.GetControl<EntryGrid>(entryId);
+            EntryGrid materialEntryGrid = base.View.GetControl<EntryGrid>(entityKey);
             // Selected rows are indices into FEntity and are used as the row argument of GetValue
             // below.
             var rows = materialEntryGrid.GetSelectedRows().ToList();
@@ -98,27 +98,27 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 JSONObject jsonObject = new JSONObject();
                 jsonObject["data"] = submitList;
                 jsonObject["source"] = SupplyWebBrowseType.RequisitionList.ToString();
-                string pream = jsonObject.ToJSONString();
+                string postData = jsonObject.ToJSONString();
 
                 try
                 {
                     //请求获取token和mainId
-                    string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), pream, 15000);
-                    JSONObject retresulst = JSONObject.Parse(results);
+                    string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), postData, 15000);
+                    JSONObject retResult = JSONObject.Parse(results);
 
-                    var isTrue = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false);
+                    var isSuccess = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retResult, "flag") ?? false);
 
-                    if (isTrue)
+                    if (isSuccess)
                     {
 
-                        if (HttpsHelper.GetWebApiResultValue(retresulst, "mainId") == null)
+                        if (HttpsHelper.GetWebApiResultValue(retResult, "mainId") == null)
                         {
-                            this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "code") ?? 0) + ")");
+                            this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "code") ?? 0) + ")");
                             return;
                         }
 
-                        var mainIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retresulst, "mainId"));
-                        var searchIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retresulst, "searchId"));
+                        var mainIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retResult, "mainId"));
+                        var searchIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retResult, "searchId"));
 
                         DynamicFormShowParameter showparameter = new DynamicFormShowParameter();
                         showparameter.OpenStyle.ShowType = Kingdee.BOS.Core.DynamicForm.ShowType.MainNewTabPage;
@@ -130,7 +130,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     }
                     else
                     {
-                        this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "code") ?? 0) + ")");
+                        this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "code") ?? 0) + ")");
                         return;
                     }
                 }

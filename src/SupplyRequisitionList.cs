@@ -32,7 +32,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
         string unitField;
         string qtyField;
         string arrivalDateField;
-        string documentStatus;
+        string documentStatusField;
 
         public override void BarItemClick(BarItemClickEventArgs e)
         {
@@ -49,7 +49,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
             qtyField = "FReqQty";
             arrivalDateField = "FArrivalDate";
             modelField = "FMaterialModel";
-            documentStatus = "FDocumentStatus";
+            documentStatusField = "FDocumentStatus";
 
             switch (e.BarItemKey.ToUpperInvariant())
             {
@@ -102,7 +102,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 {
                     
                     // ToString throws if the status column comes back null.
-                    string billstatus = dynobj[0][documentStatus].ToString();
+                    string billstatus = dynobj[0][documentStatusField].ToString();
                     if (billstatus.ToUpper() == "Z")
                     {
                         this.View.ShowMessage(ResManager.LoadKDString("推荐供应商不支持‘暂存’状态的单据!", "00444737030009051", SubSystemType.SCM));
@@ -126,27 +126,27 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 JSONObject jsonObject = new JSONObject();
                 jsonObject["data"] = submitList;
                 jsonObject["source"] = SupplyWebBrowseType.RequisitionList.ToString();
-                string pream = jsonObject.ToJSONString();
+                string postData = jsonObject.ToJSONString();
 
 
                 try
                 {
                     //请求获取token和mainId
-                    string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), pream, 15000);
-                    JSONObject retresulst = JSONObject.Parse(results);
-                    var isTrue = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retresulst, "flag") ?? false);
+                    string results = HttpsHelper.Post(string.Format(ConfigHelper.GetConfigHelper().ParticipleAPIUrl, Common.GetSupplyMarketToken(base.Context)), postData, 15000);
+                    JSONObject retResult = JSONObject.Parse(results);
+                    var isSuccess = Convert.ToBoolean(HttpsHelper.GetWebApiResultValue(retResult, "flag") ?? false);
 
-                    if (isTrue)
+                    if (isSuccess)
                     {
 
-                        if (HttpsHelper.GetWebApiResultValue(retresulst, "mainId") == null)
+                        if (HttpsHelper.GetWebApiResultValue(retResult, "mainId") == null)
                         {
-                            this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "code") ?? 0) + ")");
+                            this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "code") ?? 0) + ")");
                             return;
                         }
 
-                        var mainIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retresulst, "mainId"));
-                        var searchIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retresulst, "searchId"));
+                        var mainIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retResult, "mainId"));
+                        var searchIdvalue = Convert.ToString(HttpsHelper.GetWebApiResultValue(retResult, "searchId"));
 
                         DynamicFormShowParameter showparameter = new DynamicFormShowParameter();
                         showparameter.OpenStyle.ShowType = Kingdee.BOS.Core.DynamicForm.ShowType.MainNewTabPage;
@@ -158,7 +158,7 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                     }
                     else
                     {
-                        this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retresulst, "code") ?? 0) + ")");
+                        this.View.ShowMessage(ResManager.LoadKDString("请联系管理员，供应集市接口异常：", "00444737030009054", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "message") ?? string.Empty) + ResManager.LoadKDString(",错误代码(", "00444737030009055", SubSystemType.SCM) + (HttpsHelper.GetWebApiResultValue(retResult, "code") ?? 0) + ")");
                         return;
                     }
 
@@ -202,13 +202,13 @@ namespace Kingdee.K3.SCM.PurSupply.Business.PlugIn
                 return null;
             }
 
-            QueryBuilderParemeter pNew = new QueryBuilderParemeter()
+            QueryBuilderParemeter queryParameter = new QueryBuilderParemeter()
             {
                 FormId = "PUR_Requisition",
                 FilterClauseWihtKey = " FID=" + billId + " AND FENTRYID=" + entryId + "",
-                SelectItems = SelectorItemInfo.CreateItems(materialIdField, materialField, unitField, qtyField, arrivalDateField, modelField, documentStatus)
+                SelectItems = SelectorItemInfo.CreateItems(materialIdField, materialField, unitField, qtyField, arrivalDateField, modelField, documentStatusField)
             };
-            DynamicObjectCollection objs = QueryServiceHelper.GetDynamicObjectCollection(base.Context, pNew, null);
+            DynamicObjectCollection objs = QueryServiceHelper.GetDynamicObjectCollection(base.Context, queryParameter, null);
             return objs;
         }
     }
